@@ -126,6 +126,7 @@ public class CameraControl {
 		}
 		
 		Camera.main.orthographicSize = orthSize;
+		pixelRatio = height / orthSize;
     }
 
     public void setTarget(Vector3 v)

@@ -329,6 +329,7 @@ public class GameController : MonoBehaviour {
 	private Sprite[] roomScoreDigitsSmall;
 
 	void Update () {
+		UpdateMouseHide ();
 		if (Input.GetKeyDown (KeyCode.R)) {
 			Reset ();
 			return;

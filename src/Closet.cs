@@ -1,0 +1,4 @@
+public class Closet
+{
+	public static GameController gc;
+}

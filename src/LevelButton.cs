@@ -1,0 +1,4 @@
+public class LevelButton
+{
+	public static GameController gc;
+}

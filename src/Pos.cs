@@ -1,0 +1,31 @@
+using UnityEngine;
+
+/// <summary>
+/// A tile square; equal squares are equal keys.
+/// </summary>
+public struct Pos
+{
+	public int x;
+	public int y;
+
+	public Pos(int x, int y)
+	{
+		this.x = x;
+		this.y = y;
+	}
+
+	/// <summary>
+	/// 1 on the same square, falling linearly to 0 at distMax steps and beyond.
+	/// </summary>
+	public float DistToModifier(Pos b, int distMax)
+	{
+		int dist = System.Math.Abs(x - b.x) + System.Math.Abs(y - b.y);
+		return Mathf.Max(0, 1 - (float)dist / distMax);
+	}
+
+	public static bool operator ==(Pos a, Pos b) { return a.x == b.x && a.y == b.y; }
+	public static bool operator !=(Pos a, Pos b) { return !(a == b); }
+	public override bool Equals(object o) { return o is Pos && (Pos)o == this; }
+	public override int GetHashCode() { return x * 7919 + y; }
+	public override string ToString() { return x + "," + y; }
+}

@@ -1,0 +1,5 @@
+// Stand-in for the Unity engine: the keys the game reads.
+namespace UnityEngine
+{
+	public enum KeyCode { UpArrow, DownArrow, LeftArrow, RightArrow, R, P, Escape, LeftShift, RightShift }
+}
