@@ -235,9 +235,9 @@ public class EffectTests : GameTest
 		Frames(2);
 		Assert.Equal(0, obj.transform.localPosition.x);
 		Frames(2);
-		Assert.Equal(new Vector3(20, 32).ToString(), obj.transform.localPosition.ToString());
+		AssertAt(20, 32, obj.transform.localPosition);
 		Frames(2);
-		Assert.Equal(new Vector3(40, 20).ToString(), obj.transform.localPosition.ToString());
+		AssertAt(40, 20, obj.transform.localPosition);
 		Frames(3);
 		Assert.True(gfx.active);
 		Frames(2);
@@ -253,7 +253,8 @@ public class EffectTests : GameTest
 		Assert.Same(gc.backAnchor.transform, t.parent);
 		Assert.Same(gc.cam.transform, t.parent.parent);
 		Vector2 corner = CameraControl.corners[CameraControl.Corner.BL];
-		Assert.Equal(new Vector3(corner.x, corner.y, 10).ToString(), t.localPosition.ToString());
+		AssertAt(corner.x, corner.y, t.localPosition);
+		Assert.Equal(10, t.localPosition.z);
 		GameObject background = gc.backGfx.gameObject;
 		gc.backGfx.Kill(true);
 		Assert.True(background == null);
@@ -268,7 +269,7 @@ public class EffectTests : GameTest
 		GameObject obj = gc.CreatePrefabAt(prefab, 2, 3);
 		Assert.NotSame(prefab, obj);
 		Assert.Same(gc.anchor.transform, obj.transform.parent);
-		Assert.Equal(new Vector3(32, 48).ToString(), obj.transform.localPosition.ToString());
+		AssertAt(32, 48, obj.transform.localPosition);
 		Assert.Same(Lib.inst.coin, obj.GetComponent<SpriteRenderer>().sprite);
 		Assert.NotNull(obj.GetComponent<DepthSorter>());
 		Assert.Null(gc.CreatePrefabAt(prefab, new Vector3(), false).GetComponent<DepthSorter>());

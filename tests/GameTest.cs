@@ -50,6 +50,12 @@ public abstract class GameTest : IDisposable
 		for (int i = 0; i < n; i++) { PlayerLoop.RunFrame(); }
 	}
 
+	protected static void AssertAt(float x, float y, Vector3 v)
+	{
+		Assert.Equal(x, v.x, 3);
+		Assert.Equal(y, v.y, 3);
+	}
+
 	protected Actor Monster(string id)
 	{
 		return gc.map.enemyActors.Find(a => a.id == id);

@@ -37,7 +37,7 @@ public class PlayTests : GameTest
 		Assert.Equal(new[] { P, P, P, P, E, E, E, E, GameController.State.IDLE }, states);
 		Assert.Equal(turns + 1, gc.turnCount);
 		Assert.Equal(new Pos(2, 2), gc.player.pos);
-		Assert.Equal(new Vector3(32, 32), gc.player.transform.localPosition - new Vector3(0, 0, gc.player.transform.localPosition.z));
+		AssertAt(32, 32, gc.player.transform.localPosition);
 
 		// A held key repeats once it has been held past the delay.
 		Input.keys.Add(KeyCode.UpArrow);
