@@ -93,7 +93,8 @@ public class Actor : Tile
 	{
 		if (state != State.MOVE && state != State.ATTACK) { return; }
 		moveStep++;
-		Vector3 step = Vector3AtTile(Step(pos, dir).x, Step(pos, dir).y) - ToVector3();
+		Pos next = Step(pos, dir);
+		Vector3 step = Vector3AtTile(next.x, next.y) - ToVector3();
 		// A move slides a third of the way each tick; a strike goes a quarter out and comes back.
 		float part = (state == State.MOVE) ? moveStep / 3f : (moveStep == 3 ? 0 : moveStep / 4f);
 		transform.localPosition = ToVector3() + step * part;
