@@ -144,11 +144,10 @@ public class Map
 	/// </summary>
 	public Actor ActorAt(Pos p)
 	{
-		foreach (Tile t in enemyTargets) {
-			if (t.active && ((Actor)t).dest == p) { return (Actor)t; }
-		}
-		foreach (Tile t in playerTargets) {
-			if (t.active && ((Actor)t).dest == p) { return (Actor)t; }
+		foreach (List<Tile> list in new List<Tile>[] { enemyTargets, playerTargets }) {
+			foreach (Tile t in list) {
+				if (t.active && ((Actor)t).dest == p) { return (Actor)t; }
+			}
 		}
 		return null;
 	}
