@@ -100,33 +100,33 @@ public class CameraControl {
     public static void SetCameraOrthographic()
     {
 		//get camera size in pixels
-		float ratioHeight = ROOT_SIZE.x/2;
-		float ratioRatio = (float)Screen.width/(float)Screen.height;
+		float halfRootWidth = ROOT_SIZE.x/2;
+		float aspect = (float)Screen.width/Screen.height;
 		// Example: 160 wide on 720x1280 gives aspect 0.5625 and ortho size about 142.2, matching
 		// ORTHOGRAPHIC_DEFAULT.
-		float ratioWidth = ratioHeight/ratioRatio;
+		float exactSize = halfRootWidth/aspect;
 		
-		float height = Screen.height/2f;
-		float ratio = height / ratioWidth;
+		float halfScreenHeight = Screen.height/2f;
+		float ratio = halfScreenHeight / exactSize;
 		
-		float orthSize = ratioWidth;
-		// test is the whole pixels per unit just below the exact ratio.
-		float test = Mathf.Floor(height / orthSize);
+		float orthSize = exactSize;
+		// wholeRatio is the whole pixels per unit just below the exact ratio.
+		float wholeRatio = Mathf.Floor(halfScreenHeight / orthSize);
 		
 		// Snaps only if the ratio is within half a step above the whole number and that scale
 		// divides the screen height evenly, giving crisp pixels.
-		if(ratio - test < 0.5f)
+		if(ratio - wholeRatio < 0.5f)
 		{
-			float i = height * 2 / test;
+			float units = halfScreenHeight * 2 / wholeRatio;
 			
-			if(i == Mathf.Floor(i))
+			if(units == Mathf.Floor(units))
 			{
-				orthSize = height/test;
+				orthSize = halfScreenHeight/wholeRatio;
 			}
 		}
 		
 		Camera.main.orthographicSize = orthSize;
-		pixelRatio = height / orthSize;
+		pixelRatio = halfScreenHeight / orthSize;
     }
 
     public void setTarget(Vector3 v)
