@@ -196,7 +196,7 @@ public class GameController : MonoBehaviour {
 	public static void AssignInst(GameController target) {
 		inst = target;
 		Gfx.gc = target; Tile.gc = target; Map.gc = target; PopUp.gc = target; LevelButton.gc = target;
-		Gfx.gc = target; Room.gc = target; Anim.gc = target; GameUI.gc = target; Closet.gc = target;
+		Room.gc = target; Anim.gc = target; GameUI.gc = target; Closet.gc = target;
 		Tile.map = null; Room.map = null;
 	}
 	void OnDestroy() { AssignInst (null); Tile.map = null; }
