@@ -270,8 +270,7 @@ public class GameController : MonoBehaviour {
 		revivalCount = 0;
 		paidGame = false;
 		AdsManager.watchedIncentivizedAd = false;
-		// Matches CONTINUE_COST; every run starts at the base price.
-		continueCost = 5;
+		continueCost = CONTINUE_COST;
 		paused = false;
 		UpdateScoreText ();
 		// Achievements by the session (a single level)
