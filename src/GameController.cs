@@ -931,25 +931,23 @@ public class GameController : MonoBehaviour {
 	public void AchievementKill(Tile target) {
 		if ((target.prop & Tile.Prop.MONSTER) != 0 && !target.active) {
 			int val = Achievements.SessionTrack (Achievements.ENEMIES);
-			// The hunter goal uses WIN_DELAY, so kill 50 unlocks it, as it does the pig, slime and
-			// skeleton ones below.
-			if (val == WIN_DELAY) {
+			if (val == 50) {
 				Achievements.Unlock (Achievements.ID.HUNTER);
 			} else if (val == 100) {
 				Achievements.Unlock (Achievements.ID.SLAYER);
 			}
 			if (target.id.Contains ("Turner")) {
-				if (Achievements.SessionTrack (Achievements.PIGS) == WIN_DELAY) {
+				if (Achievements.SessionTrack (Achievements.PIGS) == 50) {
 					Achievements.Unlock (Achievements.ID.BACON);
 				}
 			}
 			else if (target.id.Contains ("Slime")) {
-				if (Achievements.SessionTrack (Achievements.SLIMES) == WIN_DELAY) {
+				if (Achievements.SessionTrack (Achievements.SLIMES) == 50) {
 					Achievements.Unlock (Achievements.ID.ICKY);
 				}
 			}
 			else if (target.id.Contains ("Skeleton")) {
-				if (Achievements.SessionTrack (Achievements.SKULLS) == WIN_DELAY) {
+				if (Achievements.SessionTrack (Achievements.SKULLS) == 50) {
 					Achievements.Unlock (Achievements.ID.MORBID);
 				}
 			}
