@@ -1014,9 +1014,8 @@ public class GameController : MonoBehaviour {
 			break;
 		case "FailEndless":
 			mult = 3;
-			// Integer division already floors. For example, room score 7 with mult 3 gives val 2
-			// and "Endless Score: 6-8".
-			val = Mathf.FloorToInt (GameController.roomScore / mult);
+			// For example, room score 7 with mult 3 gives val 2 and "Endless Score: 6-8".
+			val = GameController.roomScore / mult;
 			pot = (val < 1) ? 1 : val * mult;
 			pos = (val + 1) * mult - 1;
 			eventValue = "Endless Score: " + pot + "-" + pos;
@@ -1024,7 +1023,7 @@ public class GameController : MonoBehaviour {
 
 			if (GameController.coins > 0) {
 				mult = 5;
-				val = Mathf.FloorToInt (GameController.coins / mult);
+				val = GameController.coins / mult;
 				pot = (val < 1) ? 1 : val * mult;
 				pos = (val + 1) * mult - 1;
 				eventValue = "Total Coins: " + pot + "-" + pos;
@@ -1033,7 +1032,7 @@ public class GameController : MonoBehaviour {
 			break;
 		case "TrackCoins":
 			mult = 5;
-			val = Mathf.FloorToInt (GameController.coins / mult);
+			val = GameController.coins / mult;
 			pot = (val < 1) ? 1 : val * mult;
 			pos = (val + 1) * mult - 1;
 			eventValue = "Total Coins: " + pot + "-" + pos;
