@@ -993,7 +993,7 @@ public class GameController : MonoBehaviour {
 	/// </summary>
 	public static void TrackGameEvents (string scene) {
 		string eventValue = scene;
-		int mult, val, pot, pos;
+		int mult, val, low, high;
 		// Track level progress even for fails and quits
 		switch (scene) {
 		case "Main":
@@ -1001,9 +1001,9 @@ public class GameController : MonoBehaviour {
 			case Mode.TUTORIAL:
 				mult = 5;
 				val = (LevelSelectUI.NUM_LOOKUP[GameController.selectedLevel.name] + 1) / mult;
-				pot = (val < 1) ? 1 : val * mult;
-				pos = Mathf.Min((val + 1) * mult - 1, LevelSelectUI.LEVELS.Length);
-				eventValue = "Start Levels: " + pot + "-" + pos;
+				low = (val < 1) ? 1 : val * mult;
+				high = Mathf.Min((val + 1) * mult - 1, LevelSelectUI.LEVELS.Length);
+				eventValue = "Start Levels: " + low + "-" + high;
 				GameServices.TrackScreenView (eventValue);
 				break;
 			case Mode.ENDLESS:
@@ -1016,26 +1016,26 @@ public class GameController : MonoBehaviour {
 			mult = 3;
 			// For example, room score 7 with mult 3 gives val 2 and "Endless Score: 6-8".
 			val = GameController.roomScore / mult;
-			pot = (val < 1) ? 1 : val * mult;
-			pos = (val + 1) * mult - 1;
-			eventValue = "Endless Score: " + pot + "-" + pos;
+			low = (val < 1) ? 1 : val * mult;
+			high = (val + 1) * mult - 1;
+			eventValue = "Endless Score: " + low + "-" + high;
 			GameServices.TrackScreenView (eventValue);
 
 			if (GameController.coins > 0) {
 				mult = 5;
 				val = GameController.coins / mult;
-				pot = (val < 1) ? 1 : val * mult;
-				pos = (val + 1) * mult - 1;
-				eventValue = "Total Coins: " + pot + "-" + pos;
+				low = (val < 1) ? 1 : val * mult;
+				high = (val + 1) * mult - 1;
+				eventValue = "Total Coins: " + low + "-" + high;
 				GameServices.TrackScreenView (eventValue);
 			}
 			break;
 		case "TrackCoins":
 			mult = 5;
 			val = GameController.coins / mult;
-			pot = (val < 1) ? 1 : val * mult;
-			pos = (val + 1) * mult - 1;
-			eventValue = "Total Coins: " + pot + "-" + pos;
+			low = (val < 1) ? 1 : val * mult;
+			high = (val + 1) * mult - 1;
+			eventValue = "Total Coins: " + low + "-" + high;
 			GameServices.TrackScreenView (eventValue);
 			break;
 		}
