@@ -11,7 +11,7 @@ public static class Print
 		for(int i = 0; i < values.Length; i++)
 		{
 			if(i > 0) output += ", ";
-			output += string.Empty + values[i];
+			output += values[i];
 		}
 		Debug.Log(output);
 	}
