@@ -35,12 +35,7 @@ public class Actor : Tile
 
 		public int Compare(Actor a, Actor b)
 		{
-			return Dist(b).CompareTo(Dist(a));
-		}
-
-		private static int Dist(Actor a)
-		{
-			return System.Math.Abs(a.pos.x - target.x) + System.Math.Abs(a.pos.y - target.y);
+			return b.pos.Dist(target).CompareTo(a.pos.Dist(target));
 		}
 	}
 
@@ -49,7 +44,7 @@ public class Actor : Tile
 		moveStep = 0;
 		List<Tile> targets = ((prop & Prop.MONSTER) != 0) ? map.enemyTargets : map.playerTargets;
 		foreach (Tile target in targets) {
-			if (target.active && Adjacent(target.pos)) {
+			if (target.active && target.pos.Dist(pos) == 1) {
 				Strike(target);
 				return;
 			}
@@ -82,11 +77,6 @@ public class Actor : Tile
 			if (Step(pos, d) == target.pos) { dir = d; }
 		}
 		state = State.ATTACK;
-	}
-
-	private bool Adjacent(Pos p)
-	{
-		return System.Math.Abs(p.x - pos.x) + System.Math.Abs(p.y - pos.y) == 1;
 	}
 
 	public virtual void Main()

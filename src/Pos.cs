@@ -15,12 +15,19 @@ public struct Pos
 	}
 
 	/// <summary>
+	/// Steps between the squares, moving only up, down, left or right.
+	/// </summary>
+	public int Dist(Pos b)
+	{
+		return System.Math.Abs(x - b.x) + System.Math.Abs(y - b.y);
+	}
+
+	/// <summary>
 	/// 1 on the same square, falling linearly to 0 at distMax steps and beyond.
 	/// </summary>
 	public float DistToModifier(Pos b, int distMax)
 	{
-		int dist = System.Math.Abs(x - b.x) + System.Math.Abs(y - b.y);
-		return Mathf.Max(0, 1 - (float)dist / distMax);
+		return Mathf.Max(0, 1 - (float)Dist(b) / distMax);
 	}
 
 	public static bool operator ==(Pos a, Pos b) { return a.x == b.x && a.y == b.y; }
